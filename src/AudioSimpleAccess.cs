@@ -110,9 +110,7 @@ public class AudioSimpleAccess : Object
 
     public static bool DoesItStillExist(AudioSource source)
     {
-        // `is null` compares only the C# reference and does not use Unity's overloaded equality
-        // for destroyed objects.
-        return !(GetGameObjectOffAudio(source) is null);
+        return GetGameObjectOffAudio(source) != null;
     }
 
     /// <summary>

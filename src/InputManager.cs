@@ -37,7 +37,7 @@ public class InputManager : MonoBehaviour
     }
     public string getActiveControlScheme()
     {
-        return "";
+        return FindObjectOfType<PlayerInput>().currentControlScheme;
     }
 
 

@@ -74,7 +74,7 @@ public class WeaponManager : MonoBehaviour
         // The positional arguments must follow the constructor order; max damage comes last here,
         // not in field order.
         _darkRangedWeapon = new DarkRangedWeapon(
-            pfDarkRangedWeapon: PfDarkRangedWeapon,
+            pfPosition: PfDarkRangedWeapon,
             DarkRangedWeaponDamage,
             DarkRangedWeaponFireRate,
             DarkRangedWeaponBulletSpeed,

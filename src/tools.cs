@@ -176,9 +176,9 @@ public class tools : UnityEngine.Object
                     boshyPartScript.DamageTarget(damage, IsLightProjectile);
                 } else if (collider.TryGetComponent<MiragePart>(out miragePartScript))
                 {
-                    // Outside the Shaded phase a MiragePart takes no damage, but the hit still
-                    // returns true.
-                    if(miragePartScript.MirageAI.phase == Enemies.Mirage.Mirage.MiragePhase.Shaded)
+                    // Outside PhaseOne a MiragePart takes no damage, but the hit still returns
+                    // true.
+                    if(miragePartScript.MirageAI.phase == MirageAI.Bossphase.PhaseOne)
                         miragePartScript.DamageTarget(damage, IsLightProjectile);
                 }
                 else if (collider.TryGetComponent<EnemieBase>(out enemyScript)){
@@ -202,10 +202,39 @@ public class tools : UnityEngine.Object
         }
     
 
+    /// <summary>
+    /// The point to aim at from ownPos so that a projectile of projectileSpeed meets a target at
+    /// targetPos moving with velocity v = targetMovementDir scaled by targetSpeed. It solves
+    /// |targetPos + v t - ownPos| = projectileSpeed t for the earliest t > 0 and returns
+    /// targetPos + v t, or targetPos when no meeting is possible.
+    /// </summary>
     public Vector2 predictedShooting(Vector2 ownPos, Vector2 targetPos, Vector2 targetMovementDir, Vector2 targetSpeed, float projectileSpeed)
     {
+        var v = Vector2.Scale(targetMovementDir, targetSpeed);
+        var d = targetPos - ownPos;
+        // a t^2 + b t + c = 0
+        var a = Vector2.Dot(v, v) - projectileSpeed * projectileSpeed;
+        var b = 2f * Vector2.Dot(d, v);
+        var c = Vector2.Dot(d, d);
+        var t = -1f;
+        if (a == 0f)
+        {
+            if (b != 0f) t = -c / b;
+        }
+        else
+        {
+            var discriminant = b * b - 4f * a * c;
+            if (discriminant >= 0f)
+            {
+                var root = Mathf.Sqrt(discriminant);
+                var t1 = (-b - root) / (2f * a);
+                var t2 = (-b + root) / (2f * a);
+                t = Mathf.Min(t1, t2);
+                if (t <= 0f) t = Mathf.Max(t1, t2);
+            }
+        }
 
-        return Vector2.zero;
+        return t > 0f ? targetPos + v * t : targetPos;
     }
 
    /// <summary>

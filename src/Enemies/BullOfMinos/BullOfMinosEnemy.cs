@@ -110,7 +110,7 @@ namespace Enemies.BullOfMinos
             }
         }
 
-        public override void DamageTarget(float dmg, bool isLightProjectile)
+        public override void DamageTarget(float dmg, bool isLightProjectile = false)
         {
             // When ignoreSameTypeDamage is false, light projectiles deal half damage.
             if (!ignoreSameTypeDamage & isLightProjectile)

@@ -65,9 +65,7 @@ namespace Enemies.BullOfMinos
             {
                 var cooldownCompleted = 1 - _telegraph.currentCooldown / _telegraph.maxCooldown;
                 var telegraphSize = (_attackMaxSize - _attackMinSize) * cooldownCompleted + _attackMinSize;
-                // Color uses a 0 to 1 range, so the alpha reaches full almost as soon as the
-                // telegraph starts.
-                _spriteRenderer.color = new Color(_color.r, _color.g, _color.b, cooldownCompleted * 255);
+                _spriteRenderer.color = new Color(_color.r, _color.g, _color.b, cooldownCompleted);
                 transform.localScale = new Vector3(telegraphSize, telegraphSize, 0);
             }
             else

@@ -537,7 +537,7 @@ namespace Enemies.Mirage
                         true,
                         isLightProjectile);
                     
-                    Destroy(bullet, bulletDespawnTimer);
+                    Destroy(bullet, sequencebulletDespawnTimer);
                     
                     i++;
                 }
@@ -600,9 +600,7 @@ namespace Enemies.Mirage
                     const bool isLightProjectile = false;
 
                     for (var i = 1; i <= hellRayCount; i++) {
-                        // 360 / hellRayCount is integer division. With 7 rays, the step is 51°,
-                        // which leaves a gap. A hellRayCount of 0 throws.
-                        var shootingDirection = Quaternion.Euler(0, 0, 360 / hellRayCount * i) * patterDirection;
+                        var shootingDirection = Quaternion.Euler(0, 0, 360f / hellRayCount * i) * patterDirection;
                         
 
                         CooldownManager.instance.resetCooldown(hellShootCooldown);
@@ -686,7 +684,7 @@ namespace Enemies.Mirage
                 bullet.GetComponent<Projectile>().InitialiseProjectile(trailbulletSpeed, shootingDirection,
                     trailbulletDamage, isHostile, isLightProjectile);
                 AudioManager.instance.PlayFromGameObject("mirrage_redorb", transform.gameObject);
-                Destroy(bullet, spambulletDespawnTimer);
+                Destroy(bullet, trailbulletDespawnTimer);
             }
 
             //Wie den Wellen entlang schießen, sobald sie restlichen Bullets gesetellt werden
