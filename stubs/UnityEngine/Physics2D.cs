@@ -6,8 +6,8 @@ using System.Linq;
 namespace UnityEngine
 {
     /// <summary>
-    /// Moves its object by velocity each physics step. There is no gravity and no solid collision
-    /// response.
+    /// Moves its object by velocity each physics step; a body under another body is not carried
+    /// along by that one's motion. There is no gravity and no solid collision response.
     /// </summary>
     public class Rigidbody2D : Component
     {
@@ -157,9 +157,13 @@ namespace UnityEngine
         /// </summary>
         internal static void Simulate(float dt)
         {
-            foreach (Rigidbody2D body in EngineHost.SceneComponents().OfType<Rigidbody2D>().ToList())
+            // Each body goes from its own world position: one under a moving body is not carried
+            // along by it (parents are placed first).
+            var moves = EngineHost.SceneComponents().OfType<Rigidbody2D>()
+                .Select(b => (body: b, to: b.transform.position + (Vector3)(b.velocity * dt))).ToList();
+            foreach (var move in moves.OrderBy(m => Depth(m.body.transform)))
             {
-                body.transform.position += (Vector3)(body.velocity * dt);
+                move.body.transform.position = move.to;
             }
             List<(Collider2D collider, Shape shape)> all = Colliders(~0);
             HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
@@ -187,6 +191,8 @@ namespace UnityEngine
                 }
             }
         }
+
+        private static int Depth(Transform t) => t.parent == null ? 0 : 1 + Depth(t.parent);
 
         private static float Distance(Shape a, Shape b)
         {
