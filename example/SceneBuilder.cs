@@ -212,7 +212,7 @@ namespace Example
             foreach (string name in names)
             {
                 AudioClip clip = AudioClip.Create(name, 22050, 1, 44100, false);
-            Sound sound = new Sound { name = name, clip = clip, volume = 1f, pitch = 1f };
+                Sound sound = new Sound { name = name, clip = clip, volume = 1f, pitch = 1f };
                 if (AudioManager.instance == manager)
                 {
                     sound.source = manager.gameObject.AddComponent<AudioSource>();
