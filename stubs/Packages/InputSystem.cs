@@ -56,9 +56,6 @@ namespace UnityEngine.InputSystem
             }
             throw new InvalidOperationException($"Cannot read a value of type {typeof(TValue).Name} from {_value.GetType().Name}");
         }
-
-        /// <summary>True for a button at or past the press point of 0.5 (or a true bool).</summary>
-        public bool isPressed => _value is bool b ? b : _value is IConvertible c && c.ToSingle(null) >= 0.5f;
     }
 
     public class InputAction

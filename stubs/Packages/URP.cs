@@ -1,7 +1,6 @@
 // Stand-in of the Unity engine (not the engine): URP's 2D light and post-processing volumes, written from the callers in src/.
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine.Experimental.Rendering.Universal
 {
@@ -25,8 +24,6 @@ namespace UnityEngine.Rendering
     public class Volume : Behaviour
     {
         private VolumeProfile _profile;
-
-        public bool isGlobal = true;
 
         public VolumeProfile profile
         {
@@ -61,8 +58,7 @@ namespace UnityEngine.Rendering
             return false;
         }
 
-        /// <summary>Adds a new T, with every parameter's overrideState set to overrides; a profile
-        /// holds one component of each type.</summary>
+        /// <summary>Adds a new T; a profile holds one component of each type.</summary>
         public T Add<T>(bool overrides = false) where T : VolumeComponent, new()
         {
             if (TryGet(out T _))
@@ -70,13 +66,6 @@ namespace UnityEngine.Rendering
                 throw new InvalidOperationException("Component already exists in the volume");
             }
             T component = CreateInstance<T>();
-            foreach (FieldInfo field in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-            {
-                if (field.GetValue(component) is VolumeParameter parameter)
-                {
-                    parameter.overrideState = overrides;
-                }
-            }
             components.Add(component);
             return component;
         }
@@ -86,19 +75,13 @@ namespace UnityEngine.Rendering
     {
     }
 
-    public abstract class VolumeParameter
-    {
-        public bool overrideState { get; set; }
-    }
-
-    public class VolumeParameter<T> : VolumeParameter
+    public class VolumeParameter<T>
     {
         protected T m_Value;
 
-        public VolumeParameter(T value = default, bool overrideState = false)
+        public VolumeParameter(T value)
         {
             m_Value = value;
-            this.overrideState = overrideState;
         }
 
         public virtual T value
@@ -110,7 +93,7 @@ namespace UnityEngine.Rendering
 
     public class Vector4Parameter : VolumeParameter<Vector4>
     {
-        public Vector4Parameter(Vector4 value, bool overrideState = false) : base(value, overrideState)
+        public Vector4Parameter(Vector4 value) : base(value)
         {
         }
     }
@@ -121,8 +104,7 @@ namespace UnityEngine.Rendering
         public float min;
         public float max;
 
-        public ClampedFloatParameter(float value, float min, float max, bool overrideState = false)
-            : base(value, overrideState)
+        public ClampedFloatParameter(float value, float min, float max) : base(value)
         {
             this.min = min;
             this.max = max;

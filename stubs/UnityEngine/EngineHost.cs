@@ -36,7 +36,6 @@ namespace UnityEngine
         {
             FlushDestroys();
             float scaled = dt * Time.timeScale;
-            Time.unscaledDeltaTime = dt;
             Time.m_Time += scaled;
             _fixedAccumulator += scaled;
             while (_fixedAccumulator >= Time.fixedDeltaTime - 1e-6)
@@ -60,7 +59,6 @@ namespace UnityEngine
                 _pendingDestroy.Add(timed.obj);
             }
             FlushDestroys();
-            Time.frameCount++;
         }
 
         /// <summary>
@@ -121,7 +119,6 @@ namespace UnityEngine
             Time.timeScale = 1f;
             Time.fixedDeltaTime = 0.02f;
             Time.m_Time = 0;
-            Time.frameCount = 0;
             Time.deltaTime = 0f;
             Physics2D.Reset();
         }
@@ -352,11 +349,9 @@ namespace UnityEngine
         /// Seconds of game time in this frame (in FixedUpdate, the fixed step), scaled by timeScale.
         /// </summary>
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static float time => (float)m_Time;
-        public static int frameCount { get; internal set; }
     }
 
     public enum LogType
@@ -387,7 +382,6 @@ namespace UnityEngine
     {
         public static void Log(object message) => Write(message, LogType.Log);
         public static void LogWarning(object message) => Write(message, LogType.Warning);
-        public static void LogError(object message) => Write(message, LogType.Error);
 
         public static void LogException(Exception exception)
         {
@@ -419,14 +413,8 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get; private set; } = 1920;
-        public static int height { get; private set; } = 1080;
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            Screen.width = width;
-            Screen.height = height;
-        }
+        public static int width => 1920;
+        public static int height => 1080;
     }
 
     /// <summary>

@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     /// <summary>
     /// Keeps the parameters it is given so they can be read back; there are no states or clips. A
-    /// trigger is a bool parameter that stays set until ResetTrigger.
+    /// trigger is a bool parameter that stays set.
     /// </summary>
     public class Animator : Behaviour
     {
@@ -20,11 +20,6 @@ namespace UnityEngine
         public void SetBool(string name, bool value) => _parameters[name] = value;
         public bool GetBool(string name) => Get<bool>(name);
         public void SetTrigger(string name) => _parameters[name] = true;
-        public void ResetTrigger(string name) => _parameters[name] = false;
-        public void SetFloat(string name, float value) => _parameters[name] = value;
-        public float GetFloat(string name) => Get<float>(name);
-        public void SetInteger(string name, int value) => _parameters[name] = value;
-        public int GetInteger(string name) => Get<int>(name);
     }
 
     /// <summary>Emits nothing: it keeps its duration and whether it plays.</summary>
@@ -70,7 +65,6 @@ namespace UnityEngine
     {
         public Color color { get; set; } = Color.white;
         public bool flipX { get; set; }
-        public bool flipY { get; set; }
     }
 
     /// <summary>A line through positionCount points (two at the origin and (0,0,1) when added).</summary>
@@ -94,13 +88,6 @@ namespace UnityEngine
         public void SetPositions(Vector3[] positions)
         {
             Array.Copy(positions, _positions, Math.Min(positions.Length, _positions.Length));
-        }
-
-        /// <summary>Copies the points into the array as far as it reaches; returns positionCount.</summary>
-        public int GetPositions(Vector3[] positions)
-        {
-            Array.Copy(_positions, positions, Math.Min(positions.Length, _positions.Length));
-            return _positions.Length;
         }
 
         public void SetPosition(int index, Vector3 position) => _positions[index] = position;
