@@ -59,7 +59,7 @@ namespace UnityEngine.Rendering
         }
 
         /// <summary>Adds a new T; a profile holds one component of each type.</summary>
-        public T Add<T>(bool overrides = false) where T : VolumeComponent, new()
+        public T Add<T>() where T : VolumeComponent, new()
         {
             if (TryGet(out T _))
             {
