@@ -110,7 +110,7 @@ public class AudioSimpleAccess : Object
 
     public static bool DoesItStillExist(AudioSource source)
     {
-        return GetGameObjectOffAudio(source) != null;
+        return source != null;
     }
 
     /// <summary>

@@ -270,6 +270,24 @@ namespace Tests
             Assert.InRange(_bull.transform.position.y, y + 0.02f, y + 0.1f);
         }
 
+        [Theory]
+        [InlineData(BossState.Idle)]
+        [InlineData(BossState.FirinMyLaser)]
+        public void BullKilledDuringAWaitStaysDeadAndSlidesOn(BossState waiting)
+        {
+            Build();
+            _ai.StopAllCoroutines();
+            _bull.ChangeState(waiting);
+            Run(0.5f);
+            ToPhaseTwo();
+            float y = _bull.transform.position.y;
+            Run(2f);
+            Assert.Empty(All<LaserProjectile>());
+            Assert.All(_towers, t => Assert.Equal(SmallTowerState.PhaseTwoEnabled, t.State));
+            Assert.Equal(TowerState.Attacking, _main.GetTowerState());
+            Assert.InRange(_bull.transform.position.y, y + 0.5f, 9.5f);
+        }
+
         [Fact]
         public void MainTowerBrightensAndKillPhaseCancels()
         {

@@ -340,6 +340,19 @@ namespace Tests
         }
 
         [Fact]
+        public void BallIsNotSnappedWhileNearItsLeftSpotInADarkDash()
+        {
+            Load(false);
+            Send("Movement", new Vector2(1f, 0f), 0.5f);
+            Send("Dash");
+            for (int i = 0; i < 15; i++)
+            {
+                EngineHost.Step(0.02f);
+                Assert.True(Ball.localPosition.magnitude > 0.5f);
+            }
+        }
+
+        [Fact]
         public void BallKeepsOutOfABlockingColliderButNotOfTheHerosLayers()
         {
             Load(true);

@@ -215,6 +215,16 @@ namespace Tests
         }
 
         [Fact]
+        public void HalfHealthBeforeActivationStillShattersIntoPhaseTwo()
+        {
+            Build(1f);
+            EngineHost.Step(0.02f);
+            _ai.body.GetComponent<MiragePart>().DamageTarget(60f, true);
+            EngineHost.Run(1.1f);
+            Assert.Equal(MirageAI.Bossphase.PhaseTwo, _ai.phase);
+        }
+
+        [Fact]
         public void PhaseTwoMovesToAnotherWaypointFiringTrailsThenFiresTheSequence()
         {
             Build();

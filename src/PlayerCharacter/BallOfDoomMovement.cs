@@ -39,7 +39,8 @@ namespace PlayerCharacter
 
         public Vector2 CalculateMovementDirection()
         {
-            var distance = (_originalLocalPosition - (Vector2) transform.localPosition).magnitude;
+            var sidePosition = new Vector2(_originalLocalPosition.x * (_hoverLeftSide ? -1 : 1), _originalLocalPosition.y);
+            var distance = (sidePosition - (Vector2) transform.localPosition).magnitude;
 
             // The snap comes after distance was measured, so the rest of this call still uses the
             // old distance.

@@ -99,7 +99,8 @@ namespace UnityEngine
         private bool m_Enabled = true;
 
         /// <summary>
-        /// A disabled behaviour gets no messages; switching sends OnEnable or OnDisable.
+        /// A disabled behaviour gets no messages but its coroutines go on; switching sends OnEnable or
+        /// OnDisable.
         /// </summary>
         public bool enabled
         {
@@ -110,7 +111,6 @@ namespace UnityEngine
                 m_Enabled = value;
                 if (m_Awoken && IsAlive && m_GameObject.activeInHierarchy)
                 {
-                    if (!value && this is MonoBehaviour mono) mono.StopAllCoroutines();
                     EngineHost.SendMessage(this, value ? "OnEnable" : "OnDisable", null);
                 }
             }

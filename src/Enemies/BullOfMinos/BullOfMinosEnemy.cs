@@ -33,8 +33,7 @@ namespace Enemies.BullOfMinos
 
         public void ChangeState(BossState newState)
         {
-            // Once dead, every requested state turns into Dead. As a result, each call while dead
-            // triggers PhaseTwo again.
+            // Once dead, every requested state turns into Dead.
             if (!alive)
             {
                 newState = BossState.Dead;
@@ -153,6 +152,7 @@ namespace Enemies.BullOfMinos
             
             // Throws if no AxeHitTrigger child is left.
             Destroy(GetComponentInChildren<AxeHitTrigger>().gameObject);
+            StopAllCoroutines();
             StartCoroutine(MoveToTargetCoroutine(mainTower));
         }
 

@@ -143,6 +143,7 @@ namespace Enemies.Mirage
             IDMirrors(outerOrbit);
             InitWaypoints(Waypoints);
             recentPosition = transform.position;
+            GlobalVolume.profile.TryGet(out PPAberration);
 
             healthbar.SetMaxheath(maxHealth);
             // Each Cooldown is built in Start from the inspector value. Edits to bulletCooldown
@@ -226,10 +227,6 @@ namespace Enemies.Mirage
 
                 //Automatic Fire Random Projectiles
                 FireRandomProjectiles();
-
-                // PPAberration is only fetched here. The Transition branch depends on at least one
-                // PhaseOne frame having run, or PPAberration is still unset.
-                GlobalVolume.profile.TryGet(out PPAberration);
 
                 // Aberration grows as health drops. At half health (75 of 150) the intensity is
                 // 0.5, the most phase one can reach.
