@@ -117,10 +117,6 @@ public class AudioManager : MonoBehaviour
         volumeMultiplicator *= s.volume;
         volumeMultiplicator *= (1 + UnityEngine.Random.Range(-s.volumeVariance / 2, s.volumeVariance / 2));
 
-        // pitch modifications:
-        s.source.pitch = s.pitch * (1 + UnityEngine.Random.Range(-s.pitchVariance /2 ,s.pitchVariance / 2 ));
-
-
         // create a new GameObject to be able to manipulate effects from outside:
         GameObject newGOForSound = new GameObject(AudioSimpleAccess.GetNamePfO() + sound);
         newGOForSound.transform.parent = obj.transform;
@@ -129,6 +125,8 @@ public class AudioManager : MonoBehaviour
         AudioSource source = newGOForSound.AddComponent<AudioSource>();
 
         source.volume = volumeMultiplicator;
+        // pitch modifications:
+        source.pitch = s.pitch * (1 + UnityEngine.Random.Range(-s.pitchVariance /2 ,s.pitchVariance / 2 ));
 
         source.spatialBlend = s.spatialBlend;
         source.clip = s.clip;

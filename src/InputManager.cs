@@ -47,7 +47,10 @@ public class InputManager : MonoBehaviour
     /// </summary>
     void RemapButtonClicked(InputAction actionToRebind)
     {
-        actionToRebind.PerformInteractiveRebinding().Start();
+        actionToRebind.PerformInteractiveRebinding()
+            .OnComplete(operation => operation.Dispose())
+            .OnCancel(operation => operation.Dispose())
+            .Start();
     }
 
     #endregion

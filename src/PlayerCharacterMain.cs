@@ -230,7 +230,7 @@ public class PlayerCharacterMain : MonoBehaviour
             _overrideFiringRanged = true;
         }
 
-        if (_isFiringMelee && _isFiringRanged)
+        if (!_isFiringMelee || _overrideFiringRanged)
         {
             OnFireStopped?.Invoke(this, EventArgs.Empty);
             return;

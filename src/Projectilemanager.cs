@@ -32,7 +32,7 @@ public class ProjectileManager : MonoBehaviour
     {
         for (int i = 0; i < listOfProjectiles.Count; i++)
         {
-            if (listOfProjectiles[i].gameObject == null)
+            if (listOfProjectiles[i] == null)
             {
                 listOfProjectiles.RemoveAt(i);
                 // Stepping back after RemoveAt keeps the next element from being skipped.

@@ -141,6 +141,7 @@ public class tools : UnityEngine.Object
         points.Add(new Vector3(playerPosition.x, playerPosition.y, 0));//to
         lineRenderer.SetPositions(points.ToArray());
         Destroy(gameObject, 0.5f);
+        Destroy(lineRenderer.material, 0.5f);
     }
 
     /// <summary>

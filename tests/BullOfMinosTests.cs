@@ -353,7 +353,7 @@ namespace Tests
             Assert.True(blob.transform.localScale.x > size && Health == 100f);
             Run(0.14f);
             Assert.True(Health < 100f && blob.attackParticle.isPlaying);
-            Run(0.5f);
+            Run(0.2f);
             Assert.True(blob != null);
             Run(0.12f);
             Assert.True(blob == null);

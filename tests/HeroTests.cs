@@ -237,6 +237,7 @@ namespace Tests
             Assert.Equal(3, BeamParts());
             Send("FireMelee", null, 0.02f);
             Assert.Equal(0, BeamParts());
+            Assert.False(HasSound("light_range"));
         }
 
         [Fact]

@@ -182,6 +182,7 @@ namespace Tests
         {
             LoadWorld(() => Solid("Wall", "Obstacle", new Vector2(1f, 0f)));
             Projectile shot = Shoot(Vector2.right, false, false, true);
+            ProjectileManager.instance.addProjectile(shot);
             Light2D light = shot.GetComponent<Light2D>();
             EngineHost.Step(0.02f);
             EngineHost.Step(0.02f);
@@ -195,6 +196,7 @@ namespace Tests
             EngineHost.Run(0.06f);
             Assert.True(shot == null);
             Assert.True(light.intensity <= 0.01f);
+            EngineHost.Step(0.02f);
         }
 
         [Fact]
@@ -203,6 +205,7 @@ namespace Tests
             PlayerPrefs.SetFloat("GameVolume", 0.5f);
             AudioManager audio = LoadAudio("x");
             audio.Sounds[0].volume = 0.8f;
+            audio.Sounds[0].pitch = 1.5f;
             var speaker = new GameObject("Speaker");
             AudioSource source = audio.PlayFromGameObject("x", speaker, 1f);
             GameObject child = AudioSimpleAccess.SoundAlreadyExists(speaker, "x");
@@ -211,6 +214,7 @@ namespace Tests
             Assert.Same(child, source.gameObject);
             Assert.Same(audio.Sounds[0].clip, source.clip);
             Assert.Equal(0.4f, source.volume, 5);
+            Assert.Equal(1.5f, source.pitch, 5);
             Assert.True(source.isPlaying);
 
             EngineHost.Run(0.48f);

@@ -76,7 +76,7 @@ namespace UnityEngine.InputSystem
             return new RebindingOperation(action);
         }
 
-        public sealed class RebindingOperation
+        public sealed class RebindingOperation : IDisposable
         {
             internal RebindingOperation(InputAction action)
             {
@@ -91,6 +91,12 @@ namespace UnityEngine.InputSystem
                 started = true;
                 return this;
             }
+
+            /// <summary>No device is listened to, so no rebinding completes or is cancelled here.</summary>
+            public RebindingOperation OnComplete(Action<RebindingOperation> callback) => this;
+            public RebindingOperation OnCancel(Action<RebindingOperation> callback) => this;
+
+            public void Dispose() => started = false;
         }
     }
 }

@@ -271,7 +271,7 @@ namespace UnityEngine
             foreach (Coroutine co in _coroutines.ToList())
             {
                 if (co.m_Done) continue;
-                if (!co.m_Owner.IsAlive || !co.m_Owner.gameObject.activeInHierarchy)
+                if (!co.m_Owner.IsAlive || !co.m_Owner.m_GameObject.activeInHierarchy)
                 {
                     co.m_Done = true;
                     _coroutines.Remove(co);
@@ -311,7 +311,7 @@ namespace UnityEngine
             if (obj.m_Destroyed) return;
             if (obj is GameObject go)
             {
-                foreach (Transform child in go.transform) DestroyNow(child.gameObject);
+                foreach (Transform child in go.transform) DestroyNow(child.m_GameObject);
                 foreach (Component c in go.m_Components.ToList()) DestroyComponent(c, go.activeInHierarchy);
                 go.m_Destroyed = true;
                 go.transform.m_Parent?.m_Children.Remove(go.transform);

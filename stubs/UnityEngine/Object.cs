@@ -71,8 +71,13 @@ namespace UnityEngine
 
         internal override bool IsAlive => !m_Destroyed && m_GameObject != null && !m_GameObject.m_Destroyed;
 
-        public GameObject gameObject => m_GameObject;
-        public Transform transform => m_GameObject.transform;
+        /// <summary>
+        /// As in Unity, asking a destroyed component for its object or transform throws.
+        /// </summary>
+        public GameObject gameObject => m_Destroyed
+            ? throw new MissingReferenceException($"The object of type '{GetType().Name}' has been destroyed but you are still trying to access it.")
+            : m_GameObject;
+        public Transform transform => gameObject.transform;
 
         public new string name
         {
@@ -92,6 +97,13 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => m_GameObject.GetComponentsInChildren<T>();
         public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
+    }
+
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message)
+        {
+        }
     }
 
     public class Behaviour : Component
@@ -168,7 +180,7 @@ namespace UnityEngine
             {
                 for (Transform t = transform; t != null; t = t.parent)
                 {
-                    if (!t.gameObject.m_ActiveSelf) return false;
+                    if (!t.m_GameObject.m_ActiveSelf) return false;
                 }
                 return true;
             }
@@ -186,7 +198,7 @@ namespace UnityEngine
         /// <summary>
         /// Objects in the running scene get messages; prefabs kept by the host do not.
         /// </summary>
-        internal bool InScene => !m_IsAsset && !transform.root.gameObject.m_IsAsset;
+        internal bool InScene => !m_IsAsset && !transform.root.m_GameObject.m_IsAsset;
 
         public void SetActive(bool value)
         {
@@ -247,8 +259,8 @@ namespace UnityEngine
 
         private static void Collect<T>(Transform t, List<T> found)
         {
-            if (!t.gameObject.activeInHierarchy) return;
-            foreach (Component c in t.gameObject.m_Components)
+            if (!t.m_GameObject.activeInHierarchy) return;
+            foreach (Component c in t.m_GameObject.m_Components)
             {
                 if (c is T item && !c.m_Destroyed) found.Add(item);
             }
@@ -262,8 +274,8 @@ namespace UnityEngine
         {
             for (Transform t = transform; t != null; t = t.parent)
             {
-                T found = t.gameObject.GetComponent<T>();
-                if (found != null && t.gameObject.activeInHierarchy) return found;
+                T found = t.m_GameObject.GetComponent<T>();
+                if (found != null && t.m_GameObject.activeInHierarchy) return found;
             }
             return default;
         }

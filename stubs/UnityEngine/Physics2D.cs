@@ -116,7 +116,7 @@ namespace UnityEngine
         private static List<(Collider2D collider, Shape shape)> Colliders(int layerMask)
         {
             return EngineHost.SceneComponents().OfType<Collider2D>()
-                .Where(c => c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0)
+                .Where(c => c.enabled && (layerMask & (1 << c.m_GameObject.layer)) != 0)
                 .Select(c => (c, c.WorldShape())).ToList();
         }
 
@@ -186,8 +186,8 @@ namespace UnityEngine
                 string message = before.Contains((a, b)) ? null : "OnTriggerEnter2D";
                 foreach (string m in new[] { message, "OnTriggerStay2D" }.Where(m => m != null))
                 {
-                    if (a.isActiveAndEnabled && b.isActiveAndEnabled) a.gameObject.SendMessage(m, b);
-                    if (a.isActiveAndEnabled && b.isActiveAndEnabled) b.gameObject.SendMessage(m, a);
+                    if (a.isActiveAndEnabled && b.isActiveAndEnabled) a.m_GameObject.SendMessage(m, b);
+                    if (a.isActiveAndEnabled && b.isActiveAndEnabled) b.m_GameObject.SendMessage(m, a);
                 }
             }
         }

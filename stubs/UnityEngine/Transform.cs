@@ -130,7 +130,7 @@ namespace UnityEngine
             Transform current = this;
             foreach (string part in n.Split('/'))
             {
-                current = current.m_Children.Find(child => child.IsAlive && child.gameObject.name == part);
+                current = current.m_Children.Find(child => child.IsAlive && child.m_GameObject.name == part);
                 if (current == null) return null;
             }
             return current;

@@ -345,6 +345,7 @@ namespace Enemies.BullOfMinos
             {
                 alive = false;
                 State = TowerState.Dead;
+                StopAllCoroutines();
                 Destroy(healthbar.gameObject);
                 towerAnimator.SetTrigger("TowerDead");
                 pitAnimator.SetBool("IsActive", false);

@@ -42,7 +42,7 @@ namespace Enemies.BullOfMinos
 
             _telegraph = new Cooldown(TelegraphTime, 0f);
             // Linger covers the telegraph plus the damage time, so the blob is destroyed at
-            // telegraph + linger if it is never reset.
+            // telegraph + linger.
             _linger = new Cooldown(lingerTime + TelegraphTime, 10);
 
             CooldownManager.instance.startCooldown(_telegraph);
@@ -70,9 +70,9 @@ namespace Enemies.BullOfMinos
             }
             else
             {
-                // The reset happens when the telegraph ends, and _lingering stops it from
-                // resetting again on later frames.
-                CooldownManager.instance.resetCooldown(_linger);
+                // The linger already runs since InitAttack, so startCooldown leaves it as it is;
+                // _lingering keeps this branch from running again on later frames.
+                CooldownManager.instance.startCooldown(_linger);
                 _lingering = true;
                 telegraphParticle.Stop();
                 attackParticle.Play();
